@@ -502,6 +502,9 @@ namespace Sys {
         }
 
         private void Form1_FormClosed(object sender, FormClosedEventArgs e) {
+            if (Button_Stop.Enabled) {
+                Button_Stop_Click(sender, e);
+            }
         }
     }
 }
