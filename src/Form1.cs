@@ -396,12 +396,15 @@ namespace Sys {
             nReadSizeWords = 4096;
 
             // Parameters must be set before this call and the device must be initialised before
-            // StartDeviceProAD. A failure here only shows a message, and the code then carries on.
+            // StartDeviceProAD. A failure here shows a message and leaves the timer off; 停止 then
+            // releases the device.
             if (PXI8305.PXI8305_InitDeviceProAD((IntPtr)hDevice, ref ADPara) == 0) {
                 Interaction.MsgBox("PXI8305_InitDeviceProAD Error..");
+                return;
             }
             if (PXI8305.PXI8305_StartDeviceProAD((IntPtr)hDevice) == 0) {
                 Interaction.MsgBox("PXI8305_StartDeviceProAD Error..");
+                return;
             }
             bFlag = true;
             // Polls every 100 ms. Each tick then blocks until the half-full flag is set.
@@ -427,11 +430,12 @@ namespace Sys {
             if (bFlag) {
                 bFlag = false;
                 // Busy-waits on the UI thread until the card reports its buffer half full. The
-                // form stays unresponsive until then, and the loop continues even after a status
-                // error.
+                // form stays unresponsive until then. A status error stops the timer instead.
                 while (true) {
                     if (PXI8305.PXI8305_GetDevStatusProAD((IntPtr)hDevice, ref ADStatus) == 0) {
                         Interaction.MsgBox("PXI8305_GetDevStatusProAD Error..");
+                        Timer_AD.Enabled = false;
+                        return;
                     }
                     if (ADStatus.bHalf == 1) {
                         break;
@@ -440,6 +444,7 @@ namespace Sys {
                 if (PXI8305.PXI8305_ReadDeviceProAD_Half((IntPtr)hDevice, ref ADBuffer[0], nReadSizeWords, ref nRetSizeWords) == false) {
                     Interaction.MsgBox("PXI8305_ReadDeviceProAD_Half Error.");
                     Timer_AD.Enabled = false;
+                    return;
                 }
                 nADChannel = ADPara.FirstChannel;
                 Index = 0;
@@ -474,10 +479,10 @@ namespace Sys {
                             break;
                         default:
                             Interaction.MsgBox("量程选择错误....");
-                            break;
+                            Timer_AD.Enabled = false;
+                            return;
                     }
-                    // Shows the value in millivolts with up to two decimals. In the default case
-                    // fVolt keeps its value from the previous word.
+                    // Shows the value in millivolts with up to two decimals.
                     text_Value[Index].Text = Strings.Format(fVolt, "0.##");
                     nADChannel++;
                     if (nADChannel > ADPara.LastChannel) {

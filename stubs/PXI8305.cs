@@ -1,7 +1,8 @@
 // Stand-in for the PXI8305 data-acquisition card and its driver, which can't be had here: only the
 // members that Form1 calls. The signals on the card's inputs come from the environment variable
 // PXI8305_AI, read when the card is opened: millivolts for CH0, CH1, ... separated by commas; a
-// channel not listed reads 0 mV. Card 0 is there only while PXI8305_AI is set.
+// channel not listed reads 0 mV. Card 0 is there only while PXI8305_AI is set: without it, the status
+// query of an opened card fails.
 using System;
 using System.Globalization;
 
@@ -38,6 +39,10 @@ namespace Sys {
         static PXI8305_PARA_AD para;
         static bool started;
 
+        static bool Present() {
+            return !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PXI8305_AI"));
+        }
+
         public static int PXI8305_CreateDevice(int DeviceLgcID) {
             string ai = Environment.GetEnvironmentVariable("PXI8305_AI");
             if (DeviceLgcID != 0 || string.IsNullOrEmpty(ai)) {
@@ -58,6 +63,9 @@ namespace Sys {
         }
 
         public static int PXI8305_GetDevStatusProAD(IntPtr hDevice, ref PXI8305_STATUS_AD pADStatus) {
+            if (!Present()) {
+                return 0;
+            }
             pADStatus.bHalf = started ? 1 : 0;
             return 1;
         }

@@ -22,8 +22,9 @@ public class Form1Tests : IDisposable {
         Environment.SetEnvironmentVariable("PXI8305_AI", null);
     }
 
-    // Runs the action and closes each message box that it opens, returning their texts. Mono's
-    // message box is a modal form that keeps its text in the field msgbox_text.
+    // Runs the action and closes each message box that it opens, returning their texts; fails once
+    // there are more than ten. Mono's message box is a modal form that keeps its text in the field
+    // msgbox_text.
     static List<string> MessagesOf(Action action) {
         var messages = new List<string>();
         using (var closer = new Timer { Interval = 50 }) {
@@ -31,6 +32,9 @@ public class Form1Tests : IDisposable {
                 foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList()) {
                     messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
                     box.Close();
+                }
+                if (messages.Count > 10) {
+                    throw new InvalidOperationException("Message boxes keep opening: " + messages[0]);
                 }
             };
             closer.Start();
@@ -41,7 +45,7 @@ public class Form1Tests : IDisposable {
 
     string[] WaitForReadings() {
         var deadline = DateTime.Now.AddSeconds(10);
-        while (form.TextBox_CH3.Text == "" && DateTime.Now < deadline) {
+        while (form.TextBox_CH3.Text == "" && form.Timer_AD.Enabled && DateTime.Now < deadline) {
             Application.DoEvents();
         }
         return new[] { form.TextBox_CH0.Text, form.TextBox_CH1.Text, form.TextBox_CH2.Text, form.TextBox_CH3.Text };
@@ -94,13 +98,21 @@ public class Form1Tests : IDisposable {
     }
 
     [Fact]
+    public void StatusErrorShowsOnceAndStopsTimer() {
+        form.BtnStart.PerformClick();
+        Environment.SetEnvironmentVariable("PXI8305_AI", null);
+        Assert.Equal(new[] { "PXI8305_GetDevStatusProAD Error.." }, MessagesOf(() => WaitForReadings()));
+        Assert.False(form.Timer_AD.Enabled);
+        Assert.Equal("", form.TextBox_CH0.Text);
+    }
+
+    [Fact]
     public void TypedRangeShowsRangeError() {
         // Typing into the list leaves no item selected, as Mono's ComboBox does on a key press.
         form.Combo_InputRange.SelectedIndex = -1;
         form.Combo_InputRange.Text = "7";
         form.BtnStart.PerformClick();
-        var messages = MessagesOf(() => WaitForReadings());
-        Assert.Equal(Enumerable.Repeat("量程选择错误....", 4), messages);
+        Assert.Equal(new[] { "量程选择错误...." }, MessagesOf(() => WaitForReadings()));
     }
 
     [Fact]
