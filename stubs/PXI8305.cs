@@ -44,11 +44,10 @@ namespace Sys {
         }
 
         public static int PXI8305_CreateDevice(int DeviceLgcID) {
-            string ai = Environment.GetEnvironmentVariable("PXI8305_AI");
-            if (DeviceLgcID != 0 || string.IsNullOrEmpty(ai)) {
+            if (DeviceLgcID != 0 || !Present()) {
                 return -1;
             }
-            inputs = Array.ConvertAll(ai.Split(','), s => double.Parse(s, CultureInfo.InvariantCulture));
+            inputs = Array.ConvertAll(Environment.GetEnvironmentVariable("PXI8305_AI").Split(','), s => double.Parse(s, CultureInfo.InvariantCulture));
             return 1;
         }
 
