@@ -441,7 +441,7 @@ namespace Sys {
                         break;
                     }
                 }
-                if (PXI8305.PXI8305_ReadDeviceProAD_Half((IntPtr)hDevice, ref ADBuffer[0], nReadSizeWords, ref nRetSizeWords) == false) {
+                if (!PXI8305.PXI8305_ReadDeviceProAD_Half((IntPtr)hDevice, ref ADBuffer[0], nReadSizeWords, ref nRetSizeWords)) {
                     Interaction.MsgBox("PXI8305_ReadDeviceProAD_Half Error.");
                     Timer_AD.Enabled = false;
                     return;
@@ -453,29 +453,29 @@ namespace Sys {
                 do {
                     // Keeps the low 13 bits of the raw word, so the code runs 0..8191 and the bits
                     // above it are dropped.
-                    ADData = unchecked((short)(ADBuffer[Index] & 0x1fff));
+                    ADData = (short)(ADBuffer[Index] & 0x1fff);
                     switch (InputRange) {
                         case 0:
                             // Bipolar ±10 V: 20000 mV / 8192 = 2.44140625 mV per code. Code 0
                             // gives -10000 mV and code 4096 gives 0 mV.
-                            fVolt = ((float)(2.44140625d * ADData - 10000d)); //-10～+10V
+                            fVolt = (float)(2.44140625d * ADData - 10000d); //-10～+10V
                             break;
                         case 1:
                             // Bipolar ±5 V: 10000 mV / 8192 per code. Code 4096 maps to 0 mV.
-                            fVolt = ((float)(1.220703125d * ADData - 5000d)); //-5～+5V
+                            fVolt = (float)(1.220703125d * ADData - 5000d); //-5～+5V
                             break;
                         case 2:
                             // Bipolar ±2.5 V: 5000 mV / 8192 per code. Code 4096 maps to 0 mV.
-                            fVolt = ((float)(0.6103515625d * ADData - 2500d)); //-2.5～+2.5V
+                            fVolt = (float)(0.6103515625d * ADData - 2500d); //-2.5～+2.5V
                             break;
                         case 3:
                             // Unipolar 0..10 V has no offset, so code 0 is 0 mV and code 8191 is
                             // about 9998.8 mV.
-                            fVolt = ((float)(1.220703125d * ADData)); //0～+10V
+                            fVolt = (float)(1.220703125d * ADData); //0～+10V
                             break;
                         case 4:
                             // Unipolar 0..5 V has no offset, so code 8191 is about 4999.4 mV.
-                            fVolt = ((float)(0.6103515625d * ADData)); //0～+5V
+                            fVolt = (float)(0.6103515625d * ADData); //0～+5V
                             break;
                         default:
                             Interaction.MsgBox("量程选择错误....");
@@ -489,7 +489,7 @@ namespace Sys {
                         nADChannel = ADPara.FirstChannel;
                     }
                     Index++;
-                } while (!(Index > 3));
+                } while (Index <= 3);
                 bFlag = true;
             }
         }
